@@ -1,0 +1,6 @@
+namespace PowershellModule.Git.Commands;
+
+public class GitCommands
+{
+    public const string GitRepoRegistrationNoun = "GitRepoRegistration";
+}

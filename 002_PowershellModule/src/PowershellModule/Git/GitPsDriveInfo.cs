@@ -1,0 +1,10 @@
+using System.Management.Automation;
+
+namespace PowershellModule.Git;
+
+public class GitPsDriveInfo : PSDriveInfo
+{
+    protected GitPsDriveInfo(PSDriveInfo driveInfo) : base(driveInfo)
+    {
+    }
+}
