@@ -1,7 +1,6 @@
 using System.Globalization;
 using System.Management.Automation;
 using ModuleCore.Calendar;
-using ModuleCore.Shared;
 
 namespace PowershellModule.Calendar;
 
