@@ -51,11 +51,11 @@ public class CmdletTests : IDisposable
     }
 
     [Fact]
-    public void ShowGitRepoRegistrationPushesTheLocation()
+    public void ShowGitRepoRegistrationPushesTheLocationOfAPipedName()
     {
-        Run($"Set-Location '{_repo.FullName}'; New-GitRepoRegistration -Name {_repo.Name}-show; Set-Location /");
+        Run($"Set-Location '{_repo.FullName}'; '{_repo.Name}-show' | New-GitRepoRegistration; Set-Location /");
 
-        Assert.Equal([_repo.FullName, "/"], Run($"Show-GitRepoRegistration {_repo.Name}-show; (Get-Location).Path; Pop-Location; (Get-Location).Path"));
+        Assert.Equal([_repo.FullName, "/"], Run($"'{_repo.Name}-show' | Show-GitRepoRegistration; (Get-Location).Path; Pop-Location; (Get-Location).Path"));
         Assert.Equal([_repo.FullName, _repo.FullName], Run($"Show-GitRepoRegistration {_repo.Name}-show -NoStack; (Get-Location).Path; Pop-Location; (Get-Location).Path"));
         Run($"Show-GitRepoRegistration {_repo.Name}-none");
         Assert.Equal($"No git repo has been registered with the name {_repo.Name}-none", Error);

@@ -6,7 +6,7 @@ namespace PowershellModule.Git.Commands;
 [Cmdlet(VerbsCommon.New, GitCommands.GitRepoRegistrationNoun)]
 public sealed class NewGitRepoRegistrationCommand : PSCmdlet
 {
-    protected override void BeginProcessing()
+    protected override void ProcessRecord()
     {
         try
         {
@@ -23,7 +23,7 @@ public sealed class NewGitRepoRegistrationCommand : PSCmdlet
 
             GitManager.ClearDebugWriter();
             
-            base.BeginProcessing();
+            base.ProcessRecord();
         }
         catch (Exception e)
         {

@@ -6,7 +6,7 @@ namespace PowershellModule.Git.Commands;
 [Cmdlet(VerbsCommon.Remove, GitCommands.GitRepoRegistrationNoun)]
 public class RemoveGitRepoRegistrationCommand : PSCmdlet
 {
-    protected override void BeginProcessing()
+    protected override void ProcessRecord()
     {
         try
         {
@@ -20,7 +20,7 @@ public class RemoveGitRepoRegistrationCommand : PSCmdlet
             
             GitManager.ClearDebugWriter();
 
-            base.BeginProcessing();
+            base.ProcessRecord();
         }
         catch (Exception e)
         {

@@ -6,7 +6,7 @@ namespace PowershellModule.Git.Commands;
 [Cmdlet(VerbsCommon.Show, GitCommands.GitRepoRegistrationNoun)]
 public class ShowGitRepoRegistrationCommand : PSCmdlet
 {
-    protected override void BeginProcessing()
+    protected override void ProcessRecord()
     {
         var dir = GitManager.Instance.GetRepo(Name);
 
@@ -17,7 +17,7 @@ public class ShowGitRepoRegistrationCommand : PSCmdlet
         
         SessionState.Path.SetLocation(dir);
         
-        base.BeginProcessing();
+        base.ProcessRecord();
     }
 
     [Parameter(Position = 0, ValueFromPipeline = true, Mandatory = true, HelpMessage = "Reference name for the repo")]
