@@ -71,4 +71,14 @@ public class CmdletTests : IDisposable
         Run($"Remove-GitRepoRegistration {_repo.Name}");
         Assert.Equal($"No registration exists for '{_repo.Name}'.", Error);
     }
+
+    [Fact]
+    public void GitRepoDriveAddsListsAndEntersRepos()
+    {
+        var folder = _repo.CreateSubdirectory(_repo.Name).FullName;
+        Run($"New-PSDrive -Name repos -PSProvider GitRepo -Root ''; New-Item repos:/{_repo.Name} -Value '{folder}'");
+
+        Assert.Contains(_repo.Name, Run("(Get-ChildItem repos:).Name"));
+        Assert.Equal([folder, "FileSystem"], Run($"Set-Location repos:/{_repo.Name}; (Get-Location).Path; (Get-Location).Provider.Name"));
+    }
 }

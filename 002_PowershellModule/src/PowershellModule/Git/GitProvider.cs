@@ -21,7 +21,7 @@ public class GitProvider : NavigationCmdletProvider
 
     protected override void NewItem(string path, string itemTypeName, object? newItemValue)
     {
-
+        GitManager.Instance.RegisterRepo(newItemValue.ToString(), path);
     }
 
     protected override PSDriveInfo RemoveDrive(PSDriveInfo drive)
@@ -31,10 +31,18 @@ public class GitProvider : NavigationCmdletProvider
 
     protected override void GetChildNames(string path, ReturnContainers returnContainers)
     {
+        foreach (var registration in GitManager.Instance.ListRepos())
+        {
+            WriteItemObject(registration.Name, registration.Name, true);
+        }
     }
 
     protected override void GetChildItems(string path, bool recurse)
     {
+        foreach (var registration in GitManager.Instance.ListRepos())
+        {
+            WriteItemObject(registration, registration.Name, true);
+        }
     }
 
     protected override bool IsItemContainer(string path)
@@ -49,10 +57,11 @@ public class GitProvider : NavigationCmdletProvider
 
     protected override string MakePath(string parent, string child)
     {
-        if (child == "test")
+        var registration = GitManager.Instance.ListRepos().Find(r => r.Name == child);
+        if (parent == string.Empty && registration is not null)
         {
-            base.SessionState.Path.SetLocation(@"F:/Repos/PowershellModule/src/PowershellModule/Git");
-            return @"F:/Repos/PowershellModule/src/PowershellModule/Git";
+            base.SessionState.Path.SetLocation(registration.Location);
+            return registration.Location;
         }
         return base.MakePath(parent, child);
     }
