@@ -57,8 +57,8 @@ public class GitProvider : NavigationCmdletProvider
 
     protected override string MakePath(string parent, string child)
     {
-        var registration = GitManager.Instance.ListRepos().Find(r => r.Name == child);
-        if (parent == string.Empty && registration is not null)
+        var registration = parent == string.Empty ? GitManager.Instance.ListRepos().Find(r => r.Name == child) : null;
+        if (registration is not null)
         {
             base.SessionState.Path.SetLocation(registration.Location);
             return registration.Location;
