@@ -22,9 +22,10 @@ public class CalendarGeneratorTests
     {
         var generator = new CalendarGenerator("--", DayOfWeek.Sunday);
         var march = new DateTime(2026, 3, 1);
+        var ninthOfMarch = generator.Render(march, new DateTime(2026, 3, 9));
 
-        Assert.Equal(["--", "--", "--", "--", "--", "--", "--"], Cells(generator.Render(march, new DateTime(2026, 3, 9)), 0));
-        Assert.Equal(["--", "9", "10", "11", "12", "13", "14"], Cells(generator.Render(march, new DateTime(2026, 3, 9)), 1));
+        Assert.Equal(["--", "--", "--", "--", "--", "--", "--"], Cells(ninthOfMarch, 0));
+        Assert.Equal(["--", "9", "10", "11", "12", "13", "14"], Cells(ninthOfMarch, 1));
         Assert.Equal(["8", "9", "10", "11", "12", "13", "14"], Cells(generator.Render(march, new DateTime(2027, 3, 9)), 1));
     }
 }
