@@ -79,6 +79,7 @@ public class CmdletTests : IDisposable
         Run($"New-PSDrive -Name repos -PSProvider GitRepo -Root ''; New-Item repos:/{_repo.Name} -Value '{folder}'");
 
         Assert.Contains(_repo.Name, Run("(Get-ChildItem repos:).Name"));
+        Assert.Equal(["True", "/"], Run($"Set-Location /; Test-Path repos:/{_repo.Name}; (Get-Location).Path"));
         Assert.Equal([folder, "FileSystem"], Run($"Set-Location repos:/{_repo.Name}; (Get-Location).Path; (Get-Location).Provider.Name"));
     }
 }

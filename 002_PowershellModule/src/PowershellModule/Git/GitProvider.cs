@@ -16,6 +16,7 @@ public class GitProvider : NavigationCmdletProvider
         {
             throw new Exception("Drive root must be an empty string");
         }
+        SessionState.InvokeCommand.LocationChangedAction += EnterRepo;
         return base.NewDrive(drive);
     }
 
@@ -26,6 +27,7 @@ public class GitProvider : NavigationCmdletProvider
 
     protected override PSDriveInfo RemoveDrive(PSDriveInfo drive)
     {
+        SessionState.InvokeCommand.LocationChangedAction -= EnterRepo;
         return base.RemoveDrive(drive);
     }
 
@@ -55,14 +57,18 @@ public class GitProvider : NavigationCmdletProvider
         return true;
     }
 
-    protected override string MakePath(string parent, string child)
+    private static void EnterRepo(object? sender, LocationChangedEventArgs e)
     {
-        var registration = parent == string.Empty ? GitManager.Instance.ListRepos().Find(r => r.Name == child) : null;
+        var registration = e.NewPath.Provider.Name == Name ? GitManager.Instance.ListRepos().Find(r => r.Name == e.NewPath.ProviderPath) : null;
         if (registration is not null)
         {
-            base.SessionState.Path.SetLocation(registration.Location);
-            return registration.Location;
+            e.NewPath.Drive.CurrentLocation = string.Empty;
+            e.SessionState.Path.SetLocation(registration.Location);
         }
+    }
+
+    protected override string MakePath(string parent, string child)
+    {
         return base.MakePath(parent, child);
     }
 
