@@ -72,14 +72,14 @@ public sealed class CalendarGenerator
         GenerateSpacer(sb, "┌", "─", "─", "┐");
 
         var monthName = month.ToString("MMMM yyyy", _cultureInfo);
-        var tempWidth = (_dayWidth * 7) + 7;
-        var startPadding = (
-            start: (int)Math.Floor((tempWidth / 2d) + (monthName.Length / 2d)),
-            end: (int)Math.Ceiling((tempWidth / 2d) - (monthName.Length / 2d))
+        var headerWidth = (_dayWidth * 7) + 7;
+        var padding = (
+            start: (int)Math.Floor((headerWidth / 2d) + (monthName.Length / 2d)),
+            end: (int)Math.Ceiling((headerWidth / 2d) - (monthName.Length / 2d))
         );
         sb.Append("│")
-            .Append(monthName.PadLeft(startPadding.start))
-            .AppendLine("│".PadLeft(startPadding.end));
+            .Append(monthName.PadLeft(padding.start))
+            .AppendLine("│".PadLeft(padding.end));
 
         GenerateSpacer(sb, "├", "─", "┬", "┤");
 
@@ -97,7 +97,7 @@ public sealed class CalendarGenerator
         GenerateSpacer(sb, "├", "─", "┼", "┤");
     }
 
-    private void GenerateSpacer(StringBuilder sb, string leftCap, string padder, string seperator, string rightCap, bool noNewLine = false)
+    private void GenerateSpacer(StringBuilder sb, string leftCap, string padder, string separator, string rightCap, bool noNewLine = false)
     {
         sb.Append($"{leftCap}");
         for (var j = 0; j < 7; j++)
@@ -109,7 +109,7 @@ public sealed class CalendarGenerator
 
             if (j < 6)
             {
-                sb.Append($"{seperator}");
+                sb.Append($"{separator}");
             }
         }
         if (noNewLine)
@@ -136,7 +136,7 @@ public sealed class CalendarGenerator
         var endPadding = (calendarDays % 7) != 0 ? 7 - (calendarDays % 7) : 0;
         calendarDays += endPadding;
 
-        var weamount = calendarDays / 7;
+        var weeksInMonth = calendarDays / 7;
 
         var calendar = new List<string>();
 
@@ -165,7 +165,7 @@ public sealed class CalendarGenerator
             calendar.Add(rolloverDaySymbol);
         }
 
-        return new MonthCalendar { Calendar = calendar, WeeksInMonth = weamount };
+        return new MonthCalendar { Calendar = calendar, WeeksInMonth = weeksInMonth };
     }
 }
 
