@@ -139,13 +139,13 @@ public class GitManager
     {
         _debugWriterDelegate?.Invoke($"Checking if current directory is a git repository...");
 
-        ProcessStartInfo test = new("git", ["-C", path, "rev-parse", "--show-toplevel"])
+        ProcessStartInfo startInfo = new("git", ["-C", path, "rev-parse", "--show-toplevel"])
         {
             RedirectStandardOutput = true,
             RedirectStandardError = true,
         };
 
-        var process = Process.Start(test);
+        var process = Process.Start(startInfo);
         if (process is null)
         {
             throw new Exception("git failed to start")
@@ -182,9 +182,9 @@ public class GitManager
         };
     }
 
-    public static void SetDebugWriter(Action<string> commandRuntime)
+    public static void SetDebugWriter(Action<string> debugWriter)
     {
-        _debugWriterDelegate = commandRuntime;
+        _debugWriterDelegate = debugWriter;
     }
 
     public static void ClearDebugWriter()
@@ -214,13 +214,13 @@ public class GitManager
                 return this._currentBranch.Trim();
             }
 
-            ProcessStartInfo test = new("git", ["-C", Location, "branch", "--show-current"])
+            ProcessStartInfo startInfo = new("git", ["-C", Location, "branch", "--show-current"])
             {
                 RedirectStandardOutput = true,
                 RedirectStandardError = true,
             };
 
-            var process = Process.Start(test);
+            var process = Process.Start(startInfo);
             if (process is null)
             {
                 throw new Exception("git failed to start");
