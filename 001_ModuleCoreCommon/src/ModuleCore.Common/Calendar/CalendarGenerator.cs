@@ -99,26 +99,26 @@ public sealed class CalendarGenerator
 
     private void GenerateSpacer(StringBuilder sb, string leftCap, string padder, string separator, string rightCap, bool noNewLine = false)
     {
-        sb.Append($"{leftCap}");
+        sb.Append(leftCap);
         for (var j = 0; j < 7; j++)
         {
             for (var i = 0; i < _dayWidth; i++)
             {
-                sb.Append($"{padder}");
+                sb.Append(padder);
             }
 
             if (j < 6)
             {
-                sb.Append($"{separator}");
+                sb.Append(separator);
             }
         }
         if (noNewLine)
         {
-            sb.Append($"{rightCap}");
+            sb.Append(rightCap);
         }
         else
         {
-            sb.AppendLine($"{rightCap}");
+            sb.AppendLine(rightCap);
         }
     }
 

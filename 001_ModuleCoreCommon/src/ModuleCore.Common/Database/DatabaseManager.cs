@@ -13,8 +13,7 @@ public class DatabaseManager
         Directory.CreateDirectory(_databaseLocation.DirectoryName!);
         if (!File.Exists(_databaseLocation.FullName))
         {
-            var fs = File.Create(_databaseLocation.FullName);
-            fs.Close();
+            File.Create(_databaseLocation.FullName).Close();
         }
     }
 
@@ -22,7 +21,6 @@ public class DatabaseManager
     {
         using var conn = new SQLiteConnection(_databaseLocation.FullName, storeDateTimeAsTicks: true);
         dbAction(conn);
-        return;
     }
 
     public T InConnection<T>(Func<SQLiteConnection, T> dbAction)

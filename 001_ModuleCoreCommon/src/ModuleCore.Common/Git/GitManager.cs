@@ -73,7 +73,7 @@ public class GitManager
                 _debugWriterDelegate?.Invoke($"Registered '{registration.Location}' to name '{registrationName}'");
                 return registrationName;
             }
-            throw new Exception($"An error occured during registration.");
+            throw new Exception("An error occured during registration.");
         });
     }
 
@@ -137,7 +137,7 @@ public class GitManager
 
     public static ParsedGitFolderDetails IsGitRepo(string path)
     {
-        _debugWriterDelegate?.Invoke($"Checking if current directory is a git repository...");
+        _debugWriterDelegate?.Invoke("Checking if current directory is a git repository...");
 
         ProcessStartInfo startInfo = new("git", ["-C", path, "rev-parse", "--show-toplevel"])
         {
@@ -170,7 +170,7 @@ public class GitManager
         }
         else if (!process.StandardError.EndOfStream)
         {
-            throw new Exception($"{process.StandardError.ReadToEnd()}")
+            throw new Exception(process.StandardError.ReadToEnd())
             {
                 Source = "git-not-found"
             };

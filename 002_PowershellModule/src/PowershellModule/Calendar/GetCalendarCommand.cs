@@ -84,17 +84,16 @@ public class GetCalendarCommand : PSCmdlet
     
     private void OutputCalendar(ReadOnlySpan<char> calendar)
     {
-        var calSpan = calendar;
-        var lineEndingIndex = calSpan.IndexOf(Environment.NewLine, StringComparison.Ordinal);
-        var numberLines = calSpan.Length / lineEndingIndex;
+        var lineEndingIndex = calendar.IndexOf(Environment.NewLine, StringComparison.Ordinal);
+        var numberLines = calendar.Length / lineEndingIndex;
         var lineLengthWithNewLine = lineEndingIndex + Environment.NewLine.Length;
         
         for (var i = 0; i < numberLines; i++)
         {
-            var lineStart = i * (lineLengthWithNewLine);
+            var lineStart = i * lineLengthWithNewLine;
             var lineEnd = lineStart + lineEndingIndex;
             
-            ReadOnlySpan<char> line = calSpan[lineStart..lineEnd];
+            ReadOnlySpan<char> line = calendar[lineStart..lineEnd];
             
             WriteObject(line.ToString().PadLeft(_leftPadding));
         }

@@ -12,7 +12,7 @@ public class GetGitRepoRegistrationCommand : PSCmdlet
     {
         var registrations = GitManager.Instance.ListRepos();
         
-        WriteObject((IList<GitRegistration>)registrations);
+        WriteObject(registrations);
         
         base.BeginProcessing();
     }
